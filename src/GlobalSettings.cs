@@ -104,6 +104,13 @@ namespace Nodes.Asset.Client
             strDatabase = xmlDoc["Configuration"]["ConnectionString"].GetAttribute("Database");
             strUid = xmlDoc["Configuration"]["ConnectionString"].GetAttribute("UserId");
             strPwd = xmlDoc["Configuration"]["ConnectionString"].GetAttribute("Password");
+            try
+            {//密码以当前用户的DPAPI加密保存;旧文件中的明文密码照原样读取
+                strPwd = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(strPwd), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception ex) when (ex is FormatException || ex is CryptographicException)
+            {
+            }
             // bool.TryParse writes false when the attribute is missing or unparseable, so such a
             // file always turns Windows login off rather than keeping the earlier value.
             bool.TryParse(xmlDoc["Configuration"]["ConnectionString"].GetAttribute("sspi"), out bUseWindowsAccount);
@@ -141,7 +148,7 @@ namespace Nodes.Asset.Client
             xmlDoc["Configuration"]["ConnectionString"].SetAttribute("Server", strServer.ToString());
             xmlDoc["Configuration"]["ConnectionString"].SetAttribute("Database", strDatabase.ToString());
             xmlDoc["Configuration"]["ConnectionString"].SetAttribute("UserId", strUid.ToString());
-            xmlDoc["Configuration"]["ConnectionString"].SetAttribute("Password", strPwd.ToString());
+            xmlDoc["Configuration"]["ConnectionString"].SetAttribute("Password", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(strPwd), null, DataProtectionScope.CurrentUser)));
             xmlDoc["Configuration"]["ConnectionString"].SetAttribute("sspi", bUseWindowsAccount.ToString());
             xmlDoc.Save(strConfigpath);
             // Rebuilding here keeps both connection strings in step with the values just saved.

@@ -46,6 +46,13 @@ namespace Nodes.Asset.Client.Tests
             Assert.Equal("p", GlobalSettings.strPwd);
             Assert.Equal("server=db;uid=u;pwd=p;database=Assets", GlobalSettings.strSysConnection);
             Assert.Equal("server=db;uid=u;pwd=p;database=master", GlobalSettings.strMasterConnection);
+            string file = Path.Combine(home, ".config", "AssetManageConfig.xml");
+            Assert.DoesNotContain("Password=\"p\"", File.ReadAllText(file));
+
+            // 旧的明文密码文件照样读取。
+            File.WriteAllText(file, "<Configuration><ConnectionString Server=\"db\" UserId=\"u\" Password=\"old\" /></Configuration>");
+            GlobalSettings.InitGlobalSettings();
+            Assert.Equal("old", GlobalSettings.strPwd);
         }
 
         [Fact]
