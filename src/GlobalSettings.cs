@@ -88,7 +88,7 @@ namespace Nodes.Asset.Client
             {
                 return false;
             }
-            System.Xml.XmlDocument xmlDoc = new XmlDocument();
+            XmlDocument xmlDoc = new XmlDocument();
             try
             {
                 xmlDoc.Load(strConfigPath);
@@ -145,9 +145,9 @@ namespace Nodes.Asset.Client
             }
             //保存Sql登陆的信息
             strDatabase = "Assets";
-            xmlDoc["Configuration"]["ConnectionString"].SetAttribute("Server", strServer.ToString());
-            xmlDoc["Configuration"]["ConnectionString"].SetAttribute("Database", strDatabase.ToString());
-            xmlDoc["Configuration"]["ConnectionString"].SetAttribute("UserId", strUid.ToString());
+            xmlDoc["Configuration"]["ConnectionString"].SetAttribute("Server", strServer);
+            xmlDoc["Configuration"]["ConnectionString"].SetAttribute("Database", strDatabase);
+            xmlDoc["Configuration"]["ConnectionString"].SetAttribute("UserId", strUid);
             xmlDoc["Configuration"]["ConnectionString"].SetAttribute("Password", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(strPwd), null, DataProtectionScope.CurrentUser)));
             xmlDoc["Configuration"]["ConnectionString"].SetAttribute("sspi", bUseWindowsAccount.ToString());
             xmlDoc.Save(strConfigpath);
@@ -168,7 +168,7 @@ namespace Nodes.Asset.Client
             // The master string differs only in its database.
             strSysConnection = "server=" + strServer + strSecurity + ";database=" + strDatabase;
             //Master库
-            strMasterConnection = "server="+strServer + strSecurity + ";database=" + "master";
+            strMasterConnection = "server=" + strServer + strSecurity + ";database=master";
             return strSysConnection;
         }
 
