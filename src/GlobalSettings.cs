@@ -243,9 +243,7 @@ namespace Nodes.Asset.Client
 
         public static DataTable getCategories()
         {
-            Dal.Categories cate = new Nodes.Asset.Dal.Categories();
-            DataTable dt = cate.GetCategories();
-            return dt;
+            return new Dal.Categories().GetCategories();
         }
 
 
@@ -297,8 +295,7 @@ namespace Nodes.Asset.Client
         public static string RemoveSpecSymb(object obj)
         {
             // A null argument throws NullReferenceException.
-            string str = obj.ToString();
-            return RemoveSpecSymb(str);
+            return RemoveSpecSymb(obj.ToString());
         }
 
         public static DateTime ConvertDate(string strDate)
@@ -307,8 +304,7 @@ namespace Nodes.Asset.Client
             // shorter string throws ArgumentOutOfRangeException, and anything after the eighth
             // character is ignored.
             string tmpDate = strDate.Substring(0, 4) + "-" + strDate.Substring(4, 2) + "-" + strDate.Substring(6, 2);
-            DateTime dt = Convert.ToDateTime(tmpDate);
-            return dt;
+            return Convert.ToDateTime(tmpDate);
         }
     }
 }
