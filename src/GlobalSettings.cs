@@ -220,14 +220,14 @@ namespace Nodes.Asset.Client
         {
             // The label layout lives next to the executable, not in ConfigPath, so it is shared by
             // every user of the install.
-            string strXmlString = GlobalSettings.AppPath + Path.DirectorySeparatorChar + "LabelParam.xml";
-            if (!File.Exists(strXmlString))
+            string strLabelParamPath = GlobalSettings.AppPath + Path.DirectorySeparatorChar + "LabelParam.xml";
+            if (!File.Exists(strLabelParamPath))
             {
                 // A missing file is an error here, and any value that fails to parse becomes 0.
                 throw new Exception("找不到标签打印参数配置文件。");
             }
             XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.Load(strXmlString);
+            xmlDoc.Load(strLabelParamPath);
             
             int.TryParse(xmlDoc["LabelParams"]["AssetName"].GetAttribute("X"), out LabelNameX);
             int.TryParse(xmlDoc["LabelParams"]["AssetName"].GetAttribute("Y"), out LabelNameY);
@@ -254,10 +254,10 @@ namespace Nodes.Asset.Client
         public static void SaveLabelParam()
         {
             XmlDocument xmlDoc = new XmlDocument();
-            string xmlString = GlobalSettings.AppPath + Path.DirectorySeparatorChar + "LabelParam.xml";
+            string strLabelParamPath = GlobalSettings.AppPath + Path.DirectorySeparatorChar + "LabelParam.xml";
             // The file must already exist with LabelParams/AssetName and LabelParams/Barcode
             // elements. Only their attributes are overwritten.
-            xmlDoc.Load(xmlString);
+            xmlDoc.Load(strLabelParamPath);
             xmlDoc["LabelParams"]["AssetName"].SetAttribute("X", Converts.ToString(LabelNameX));
             xmlDoc["LabelParams"]["AssetName"].SetAttribute("Y", Converts.ToString(LabelNameY));
             xmlDoc["LabelParams"]["AssetName"].SetAttribute("FontName", Converts.ToString(LabelNameFontName));
@@ -267,7 +267,7 @@ namespace Nodes.Asset.Client
             xmlDoc["LabelParams"]["Barcode"].SetAttribute("Y", Converts.ToString(LabelBarY));
             xmlDoc["LabelParams"]["Barcode"].SetAttribute("Density", Converts.ToString(LabelBarDensity));
             xmlDoc["LabelParams"]["Barcode"].SetAttribute("Height", Converts.ToString(LabelBarHeight));
-            xmlDoc.Save(xmlString);
+            xmlDoc.Save(strLabelParamPath);
         }
 
         public static string ConvertValueToString(object obj)
